@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IImageDownloadedListener
+{
+	void onImageDownloaded(Sprite s);
+}

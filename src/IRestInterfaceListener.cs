@@ -1,0 +1,5 @@
+public interface IRestInterfaceListener
+{
+	void onResult(ResultBase mres);
+	void onError(ResultBase mres);
+}

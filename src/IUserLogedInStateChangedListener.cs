@@ -1,0 +1,4 @@
+public interface IUserLogedInStateChangedListener
+{
+	void onLogedInStateChanged();
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The coin offer popup: shows the offer's coins, price and the price it replaces; buys it, or
+/// closes.
+/// </summary>
+public class coinOffersController : MonoBehaviour
+{
+	public interface ICoinOffersPopupListener
+	{
+		void onCoinOffersPopupClosed();
+	}
+
+	public Text lbl_coins;
+	public Text lbl_price;
+	public Text lbl_originalPrice;
+
+	CoinProduct product;
+	ICoinOffersPopupListener listener;
+
+	public CoinProduct Product
+	{
+		get { return product; }
+		set { product = value; }
+	}
+
+	public ICoinOffersPopupListener Listener
+	{
+		get { return listener; }
+		set { listener = value; }
+	}
+
+	void Start()
+	{
+		lbl_coins.text = product.NCoins.ToString();
+		lbl_price.text = product.PriceString;
+		lbl_originalPrice.text = product.OriginalPriceString;
+	}
+
+	public void onBuy()
+	{
+		Purchaser.Instance().BuyProductID(product.InAppProduct.definition.id);
+	}
+
+	/// <summary>
+	/// The popup leaves the stack before the listener is told, so what the listener pushes stays.
+	/// </summary>
+	public void onClose()
+	{
+		transform.parent.GetComponent<NavigationController>().Pop();
+		if (listener != null)
+			listener.onCoinOffersPopupClosed();
+	}
+}

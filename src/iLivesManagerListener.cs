@@ -1,0 +1,4 @@
+public interface iLivesManagerListener
+{
+	void onLivesChanged(int lives);
+}

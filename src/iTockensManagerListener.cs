@@ -1,0 +1,4 @@
+public interface iTockensManagerListener
+{
+	void onTockensChanged();
+}
