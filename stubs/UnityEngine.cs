@@ -26,6 +26,12 @@ namespace UnityEngine
 			EngineLoop.Destroy(obj);
 		}
 
+		/// <summary>The components of type T on the active objects.</summary>
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return EngineLoop.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().ToArray();
+		}
+
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? ((Component)target).gameObject;
@@ -291,6 +297,7 @@ namespace UnityEngine
 			frame = 0;
 			PlayerPrefs.DeleteAll();
 			Application.Reset();
+			SystemInfo.Reset();
 			Input.Reset();
 			RemoteSettings.Reset();
 			UnityEngine.SceneManagement.SceneManager.Reset();
