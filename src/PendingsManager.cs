@@ -82,7 +82,9 @@ public class PendingsManager : IRestInterfaceListener
 
 	/// <summary>
 	/// When more changed while the request was out, what it carried is taken off the deltas and the
-	/// rest is sent: that answer will hold it all. Otherwise the answer becomes the local state.
+	/// rest is sent: that answer will hold it all. Otherwise the answer becomes the local state; the
+	/// pendings are cleared first, so an achievement that the state's re-check finds again is kept
+	/// for the next send.
 	/// </summary>
 	public void onResult(ResultBase mres)
 	{
@@ -98,13 +100,13 @@ public class PendingsManager : IRestInterfaceListener
 			return;
 		}
 		JSONObject state = mres.Response["results"].list[0];
+		AchievementsManager.Instance.ResetPendings();
+		ChestsManager.Instance.ResetPendings();
 		CoinsManager.Instance.UpdateFromServerState(state);
 		TockensManager.Instance.UpdateFromServerState(state);
 		DragonPowersManager.Instance.UpdateFromServerState(state);
 		AchievementsManager.Instance.UpdateFromServerState(state);
 		ChestsManager.Instance.UpdateFromServerState(state);
-		AchievementsManager.Instance.ResetPendings();
-		ChestsManager.Instance.ResetPendings();
 	}
 
 	void TakeOffSent()
