@@ -56,6 +56,7 @@ public class livesManager
 		if(regenerationStart>0)
 		{
 			_regenerationStartTime=new DateTime(regenerationStart);
+			_isRegenerating=true;
 			CheckRegeneration();
 		}
 		else
@@ -199,8 +200,8 @@ public class livesManager
 	}
 	
 	/// <summary>
-	/// Shows mm:ss until the next life, or empty once it is due. Hours are dropped, so intervals of
-	/// 60 minutes or more display wrongly.
+	/// Shows the whole minutes and seconds until the next life (119:59 for two hours less a second),
+	/// or empty once it is due.
 	/// </summary>
 	public string timeTillNextLive()
 	{
@@ -208,7 +209,7 @@ public class livesManager
 		TimeSpan ts=regenerationTarget.Subtract(DateTime.Now);
 		if(ts.TotalMilliseconds>0)
 		{
-			string result=twoDigits(ts.Minutes)+":"+twoDigits(ts.Seconds);
+			string result=twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
 			return result;
 		}
 		return string.Empty;
@@ -243,7 +244,7 @@ public class livesManager
 		TimeSpan ts=_liveShiledUntil.Subtract(DateTime.Now);
 		if(ts.TotalMilliseconds>0)
 		{
-			string result=twoDigits(ts.Minutes)+":"+twoDigits(ts.Seconds);
+			string result=twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
 			return result;
 		}
 		return string.Empty;
