@@ -36,7 +36,7 @@ public class AchievementsTests : GameTest
 		a.CheckLevelEndAchievments();
 		Assert.Equal(new[] { 3, 4 }, a.AccomplishedAchivements);
 		Assert.Equal(new[] { 10, 50, 50, 1 }, new[] { a.Achievments[3].progress, a.Achievments[4].progress, a.Achievments[5].progress, a.Achievments[31].progress });
-		u = Relaunch.Fresh<UserManager>();
+		u = Fresh<UserManager>();
 		Assert.Equal("{\"cntr_dynamites\":50,\"cntr_tile_2\":1}", u.Counters.ToString());
 
 		u.IncreaseCounter("cntr_precausious", false);

@@ -18,7 +18,7 @@ public class ChestsTests : GameTest
 		Assert.Equal("[21,45,90,450,50]", PlayerPrefs.GetString("deltaopenedChests"));
 		Assert.True(EngineLoop.RunUntil(() => c.DeltaOpenedChests.Count == 0));
 		Assert.Equal("[21,45,90,450,50]", PlayerPrefs.GetString("openedChests"));
-		Assert.Equal(Relaunch.Fresh<UserManager>().UserId, server.Records("ot_user").Single()["id"].str);
+		Assert.Equal(Fresh<UserManager>().UserId, server.Records("ot_user").Single()["id"].str);
 
 		c.UpdateFromServerState(new JSONObject("{\"chests\":[21,135]}"));
 		Assert.True(c.isOpened(135) && !c.isOpened(90));

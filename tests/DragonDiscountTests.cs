@@ -44,7 +44,7 @@ public class DragonDiscountTests : GameTest, DragonDiscountManager.IDragonOffers
 
 		int now = (int)(DateTime.Now.Ticks / 600000000);
 		PlayerPrefs.SetInt("dragonOffer", 1);
-		d = Relaunch.Fresh<DragonDiscountManager>();
+		d = Fresh<DragonDiscountManager>();
 		d.AddListener(this);
 		Assert.True(d.ActiveOffer);
 		EngineLoop.Frame();
@@ -53,7 +53,7 @@ public class DragonDiscountTests : GameTest, DragonDiscountManager.IDragonOffers
 
 		PlayerPrefs.SetInt("dragonOffer", 1);
 		PlayerPrefs.SetInt("dragonOfferEndTicks", now + 2);
-		d = Relaunch.Fresh<DragonDiscountManager>();
+		d = Fresh<DragonDiscountManager>();
 		EngineLoop.RunFor(59);
 		Assert.StartsWith("00:01:", d.TimeToExpire());
 		EngineLoop.RunFor(62);

@@ -25,6 +25,17 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	/// <summary>Makes the singleton T anew from what is kept, as the game's next run would.</summary>
+	protected static T Fresh<T>()
+	{
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+		{
+			if (f.FieldType == typeof(T))
+				f.SetValue(null, null);
+		}
+		return (T)typeof(T).GetProperty("Instance").GetValue(null);
+	}
+
 	/// <summary>Starts the game server's stand-in and points ServerUrl at it by a remote update.</summary>
 	protected GameServer StartServer()
 	{

@@ -1,21 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 using Xunit;
-
-/// <summary>The game's next run: the singleton of T is made again from what PlayerPrefs keep.</summary>
-static class Relaunch
-{
-	public static T Fresh<T>()
-	{
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-			if (f.FieldType == typeof(T))
-				f.SetValue(null, null);
-		return (T)typeof(T).GetProperty("Instance").GetValue(null);
-	}
-}
 
 public class LivesTests : GameTest, iLivesManagerListener
 {
@@ -51,7 +38,7 @@ public class LivesTests : GameTest, iLivesManagerListener
 		Assert.Equal(3, lives.CurrentLives);
 		Assert.Equal("14:59", lives.timeTillNextLive());
 		// a countdown restored between lives goes on when one more is lost
-		lives = Relaunch.Fresh<livesManager>();
+		lives = Fresh<livesManager>();
 		lives.DecreaseLives();
 		Assert.Equal("14:59", lives.timeTillNextLive());
 		lives.AddLives(9);
@@ -64,12 +51,12 @@ public class LivesTests : GameTest, iLivesManagerListener
 		RemoteSettings.ForceUpdate();
 		PlayerPrefs.SetInt("currentLives", 0);
 		StartedAgo(100);
-		lives = Relaunch.Fresh<livesManager>();
+		lives = Fresh<livesManager>();
 		Assert.Equal(1, lives.CurrentLives);
 		Assert.Equal("79:59", lives.timeTillNextLive());
 
 		StartedAgo(600);
-		lives = Relaunch.Fresh<livesManager>();
+		lives = Fresh<livesManager>();
 		Assert.Equal(5, lives.CurrentLives);
 		Assert.False(lives.IsRegenerating);
 		Assert.Equal(string.Empty, lives.timeTillNextLive());
@@ -87,7 +74,7 @@ public class LivesTests : GameTest, iLivesManagerListener
 		Assert.Equal("119:59", lives.ImmuneMinutes());
 
 		PlayerPrefs.SetString("immuneUntill", DateTime.Now.AddMinutes(-1).Ticks.ToString());
-		lives = Relaunch.Fresh<livesManager>();
+		lives = Fresh<livesManager>();
 		Assert.False(lives.isImmune);
 		Assert.Equal(string.Empty, lives.ImmuneMinutes());
 		Assert.Equal("0", PlayerPrefs.GetString("immuneUntill"));

@@ -45,7 +45,7 @@ public class ScoreTests : GameTest
 		Assert.False(s.hasVisitedAllWorlds() || s.isGameComplete());
 
 		s.UpdateScoresFromRemote(new JSONObject("[{\"levelid\":0,\"bestscore\":2600,\"stars\":2},{\"levelid\":149,\"bestscore\":3100,\"stars\":3},{\"levelid\":5,\"bestscore\":10,\"stars\":0}]"));
-		s = Relaunch.Fresh<ScoreManager>();
+		s = Fresh<ScoreManager>();
 		Assert.Equal(new[] { 149, 5, 0, 2600 }, new[] { s.HighestCompletedLevelIndex, s.TotalStars(), s.ScoreForLevel(14), s.ScoreForLevel(0) });
 		Assert.Null(s.LevelScoreInfo(5));
 		Assert.True(s.isGameComplete());

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,13 +9,6 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 	void CampainsManager.ICampainsManagerListener.CampaignisReadyToShow() { told += "campaign "; }
 	void LeaderboardManager.ILeaderboarManagerListener.onLeaderboardAvailable() { told += "leaders "; }
 	void LeaderboardManager.ILeaderboarManagerListener.onLeaderImagesAvailable() { told += "images "; }
-
-	/// <summary>Nulls the singleton of T, so that the next Instance is made anew (as GameTest does).</summary>
-	internal static void Forget<T>()
-	{
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(T)))
-			f.SetValue(null, null);
-	}
 
 	string ServerUser()
 	{
@@ -143,7 +135,7 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		Assert.Equal("2600 1002,2100 1003,1200 1002,900 1005,0 ", Leaders());
 		Assert.Equal(new[] { "1002", "1003" }, LeaderboardManager.Instance.leaderimages.Keys);
 		Assert.NotNull(new Friend { id = "1003" }.PictureImage);
-		Forget<LeaderboardManager>();
+		Fresh<LeaderboardManager>();
 		Assert.Equal("2600 1002,2100 1003,1200 1002,900 1005,0 ", Leaders());
 	}
 }

@@ -39,7 +39,7 @@ public class SocialTests : GameTest, IFriendsManagerListener, IUserLogedInStateC
 		Assert.Equal("Alan2,Ada1,Grace3", Names(FriendsManager.Instance.FriendsScoresAtLevel(0, true)));
 		Assert.All(FriendsManager.Instance.Friends, f => Assert.NotNull(f.PictureImage));
 
-		ServerSyncTests.Forget<FriendsManager>();
+		Fresh<FriendsManager>();
 		Assert.Equal("Grace3,Alan2,Edsger0", Names(FriendsManager.Instance.Friends));
 		Dictionary<int, List<Friend>> perLevel = FriendsManager.Instance.FriendsPerLevel;
 		Assert.Equal("2 Grace3 1 Alan2", string.Join(" ", perLevel.Select(p => p.Key + " " + Names(p.Value))));

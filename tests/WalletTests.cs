@@ -48,7 +48,7 @@ public class WalletTests : GameTest, iCoinsManagerListener, iTockensManagerListe
 		coins.ClearUncommited();
 		Assert.Equal(2, told.Count);
 		coins.AddUncommited(20);
-		Assert.Equal(500, Relaunch.Fresh<CoinsManager>().CurrentBalance);
+		Assert.Equal(500, Fresh<CoinsManager>().CurrentBalance);
 	}
 
 	[Fact]
@@ -69,9 +69,9 @@ public class WalletTests : GameTest, iCoinsManagerListener, iTockensManagerListe
 	{
 		Assert.True(TockensManager.Instance.CanGetRewardedToken());
 		TockensManager.Instance.LastRewardedTokensDate = DateTime.Now.AddHours(-23);
-		Assert.False(Relaunch.Fresh<TockensManager>().CanGetRewardedToken());
+		Assert.False(Fresh<TockensManager>().CanGetRewardedToken());
 		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-25).Ticks / 600000000));
-		Assert.True(Relaunch.Fresh<TockensManager>().CanGetRewardedToken());
+		Assert.True(Fresh<TockensManager>().CanGetRewardedToken());
 		IronSource.Agent.RewardedVideoReady = false;
 		Assert.False(TockensManager.Instance.CanGetRewardedToken());
 	}
