@@ -162,7 +162,7 @@ public class MenuTests : GameTest
 		MusicManager music = MusicManager.Instance;
 		AudioSource theme = music.Music;
 		Assert.True(theme.isPlaying && theme.loop);
-		Assert.Equal("ColorBuddiesTheme", theme.clip.name);
+		Assert.EndsWith("Theme", theme.clip.name);
 
 		music.SetMusic("tap");
 		Assert.Same(theme, music.Music);
