@@ -33,8 +33,10 @@ public class CampainsManager : IRestInterfaceListener, IImageDownloadedListener
 
 	public void Fetch()
 	{
-		// Clearing this first means shouldShowCampaign returns false until a new campaign arrives.
+		// Clearing these first means shouldShowCampaign returns false until a new campaign and its
+		// image arrive.
 		activeCampain = null;
+		campaignSprite = null;
         var mr = new MultiRetrieveRequest();
 
         var r1 = new RetrieveRequest();

@@ -109,6 +109,9 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		c.Clear();
 		c.Fetch();
 		Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.HasKey("lastcampainshown")));
+		c.Fetch();
+		Assert.True(EngineLoop.RunUntil(() => c.ActiveCampain != null));
+		Assert.False(c.shouldShowCampaign());
 		// the other game's campaign is not held back by this one's record
 		GameManager.GameID = 4;
 		try
