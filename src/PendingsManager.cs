@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Sends what changed locally (the wallets' deltas, achievements and chests not yet sent, levels

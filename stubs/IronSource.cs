@@ -25,7 +25,6 @@ public class IronSourcePlacement
 
 public class IronSourceError
 {
-	public string Description { get; set; }
 }
 
 public static class IronSourceEvents
@@ -78,7 +77,6 @@ public class IronSource
 	/// <summary>What the host has the SDK report.</summary>
 	public bool InterstitialReady = true, RewardedVideoReady = true;
 	public string AppKey { get; private set; }
-	public bool Paused { get; private set; }
 	public int InterstitialsShown { get; private set; }
 
 	public void init(string appKey)
@@ -88,7 +86,6 @@ public class IronSource
 
 	public void onApplicationPause(bool isPaused)
 	{
-		Paused = isPaused;
 	}
 
 	public bool isInterstitialReady()

@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
 		internal Task task;
-		public UnityWebRequest webRequest { get; internal set; }
 		public override bool isDone { get { return task.IsCompleted; } }
 	}
 
@@ -43,16 +42,13 @@ namespace UnityEngine.Networking
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly HttpRequestMessage message;
 
-		public string url { get; private set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public Result result { get; private set; }
 		public string error { get; private set; }
-		public long responseCode { get; private set; }
 
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
 		{
-			this.url = url;
 			this.downloadHandler = downloadHandler;
 			this.uploadHandler = uploadHandler;
 			message = new HttpRequestMessage(new HttpMethod(method), url);
@@ -70,7 +66,7 @@ namespace UnityEngine.Networking
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			return new UnityWebRequestAsyncOperation { webRequest = this, task = Send() };
+			return new UnityWebRequestAsyncOperation { task = Send() };
 		}
 
 		async Task Send()
@@ -84,11 +80,10 @@ namespace UnityEngine.Networking
 				}
 				using (HttpResponseMessage response = await client.SendAsync(message))
 				{
-					responseCode = (long)response.StatusCode;
 					downloadHandler.data = await response.Content.ReadAsByteArrayAsync();
 					result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
 					if (!response.IsSuccessStatusCode)
-						error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+						error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
 			catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is InvalidOperationException)

@@ -100,8 +100,6 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<Product> list = new List<Product>();
 
-		public Product[] all { get { return list.ToArray(); } }
-
 		public Product WithID(string id)
 		{
 			return list.FirstOrDefault(p => p.definition.id == id);

@@ -202,8 +202,6 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by scripts; logged and kept, as the engine goes on after them.</summary>
 		public static readonly List<Exception> Errors = new List<Exception>();
 
-		public static float Time { get { return time; } }
-
 		/// <summary>Runs one frame: Start where due, Update, due invokes, stand-in events, coroutines, tweens.</summary>
 		public static void Frame(float seconds = 1f / 30f)
 		{
@@ -248,12 +246,6 @@ namespace UnityEngine
 				if (!tick(seconds))
 					tickers.Remove(tick);
 			}
-		}
-
-		public static void Run(int frames)
-		{
-			for (int i = 0; i < frames; i++)
-				Frame();
 		}
 
 		/// <summary>Advances engine time by the given seconds, a frame at a time.</summary>
