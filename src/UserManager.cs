@@ -127,7 +127,8 @@ public class UserManager
 	}
 
 	/// <summary>
-	/// Myself is made before the listeners are told, and the friends are fetched last.
+	/// Myself is made before the listeners are told, and the friends are fetched last. The first
+	/// sign-in of this install pays the login reward that the menu announces.
 	/// </summary>
 	void HandleMeResult(IGraphResult result)
 	{
@@ -137,6 +138,11 @@ public class UserManager
 			return;
 		}
 		myself = new Friend(result.ResultDictionary);
+		if (PlayerPrefs.GetInt("loginRewarded", 0) == 0)
+		{
+			PlayerPrefs.SetInt("loginRewarded", 1);
+			CoinsManager.Instance.AddCoins(RemoteSettingsManager.Instance.GetInt(RemoteSettingsManager.LoginRewardCoins));
+		}
 		foreach (IUserLogedInStateChangedListener l in listeners.ToArray())
 			l.onLogedInStateChanged();
 		FriendsManager.Instance.FetchFriends();

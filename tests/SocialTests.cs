@@ -32,6 +32,11 @@ public class SocialTests : GameTest, IFriendsManagerListener, IUserLogedInStateC
 	{
 		SignIn();
 		Assert.Equal("Ada Byron", UserManager.Instance.Myself.name);
+		// the login reward, on the first sign-in of this install only
+		Assert.Equal(100, CoinsManager.Instance.CurrentCoins);
+		UserManager.Instance.FBLogin();
+		Assert.True(EngineLoop.RunUntil(() => told == "login friends images login friends images "));
+		Assert.Equal(100, CoinsManager.Instance.CurrentCoins);
 		// 1004 has no game record
 		Assert.Equal("Grace3,Alan2,Edsger0", Names(FriendsManager.Instance.Friends));
 		Assert.Equal("Alan2,Grace3", Names(FriendsManager.Instance.FriendsScoresAtLevel(0, false)));
