@@ -106,6 +106,8 @@ public class PendingsManager : IRestInterfaceListener
 		DragonPowersManager.Instance.UpdateFromServerState(state);
 		AchievementsManager.Instance.UpdateFromServerState(state);
 		ChestsManager.Instance.UpdateFromServerState(state);
+		if (state.HasField("levels"))
+			ScoreManager.Instance.UpdateScoresFromRemote(state["levels"]);
 	}
 
 	void TakeOffSent()

@@ -38,13 +38,18 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		ScoreManager.Instance.CheckScore(2500, 0, new LevelMetrics());
 		Assert.True(EngineLoop.RunUntil(() => CoinsManager.Instance.CurrentCoins == 200));
 		Assert.Equal("{\"coins\":200,\"spentcoins\":0,\"tockens\":-2,\"spenttockens\":2,\"power0\":0,\"power1\":3,\"power2\":0,\"power3\":0,\"power4\":0,\"spentpower0\":0,\"spentpower1\":0,\"spentpower2\":0,\"spentpower3\":0,\"spentpower4\":0,"
-			+ "\"accomplishedAchievements\":[1],\"rewardedAchievements\":[1],\"chests\":[45],\"levels\":[{\"levelid\":0,\"score\":2500,\"stars\":2,\"completed\":1,\"metrics\":{}}]}", ServerUser());
+			+ "\"accomplishedAchievements\":[1],\"rewardedAchievements\":[1],\"chests\":[45],\"levels\":[{\"levelid\":0,\"bestscore\":2500,\"stars\":2}]}", ServerUser());
 		Assert.Equal(new[] { 0, -2, 2, 0, 3, 0 }, new[] { CoinsManager.Instance.Delta, TockensManager.Instance.CurrentTockens, TockensManager.Instance.SpentTockens,
 			TockensManager.Instance.SpentDelta, DragonPowersManager.Instance.CurrentPower(1), DragonPowersManager.Instance.Delta(1) });
 		Assert.Equal(new[] { 1, 1 }, a.AccomplishedAchivements.Concat(a.RewardedAchivements).Concat(a.DeltaRewardedAchivements));
 		Assert.True(ChestsManager.Instance.isOpened(45));
 		Assert.Empty(ChestsManager.Instance.DeltaOpenedChests);
 		Assert.Equal("[]", PlayerPrefs.GetString("pendingLevels"));
+		// another install of this player has no levels: the server's come back
+		ScoreManager.Instance.Clear();
+		PendingsManager.Instance.SendPendings(string.Empty);
+		Assert.True(EngineLoop.RunUntil(() => ScoreManager.Instance.StarsForLevel(0) == 2));
+		Assert.Equal(2500, ScoreManager.Instance.ScoreForLevel(0));
 	}
 
 	[Fact]
@@ -71,7 +76,7 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		DragonPowersManager.Instance.AddPower(0, 1);
 		Assert.True(EngineLoop.RunUntil(() => ChestsManager.Instance.DeltaOpenedChests.Count == 0));
 		Assert.Equal("{\"coins\":50,\"spentcoins\":0,\"tockens\":0,\"spenttockens\":0,\"power0\":1,\"power1\":0,\"power2\":0,\"power3\":0,\"power4\":0,\"spentpower0\":0,\"spentpower1\":0,\"spentpower2\":0,\"spentpower3\":0,\"spentpower4\":0,"
-			+ "\"accomplishedAchievements\":[],\"rewardedAchievements\":[],\"chests\":[21],\"levels\":[{\"levelid\":0,\"score\":1200,\"stars\":1,\"completed\":1,\"metrics\":{}}]}", ServerUser());
+			+ "\"accomplishedAchievements\":[],\"rewardedAchievements\":[],\"chests\":[21],\"levels\":[{\"levelid\":0,\"bestscore\":1200,\"stars\":1}]}", ServerUser());
 	}
 
 	[Fact]
