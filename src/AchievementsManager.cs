@@ -551,6 +551,7 @@ public class AchievementsManager
         // There is no duplicate check, so repeated calls add the same ID more than once.
         rewardedAchivements.Add(aid);
         deltaRewardedAchivements.Add(aid);
+        achievments[aid].rewarded = true;
         SaveToPreferences();
     }
 

@@ -19,6 +19,7 @@ public class AchievementsTests : GameTest
 		Assert.Equal(new[] { 0 }, a.AccomplishedAchivements);
 		Assert.Equal(3, a.Achievments[1].progress);
 		a.Achievments[0].GiveReward();
+		Assert.True(a.Achievments[0].rewarded);
 		Assert.Equal(50, CoinsManager.Instance.CurrentCoins);
 		Assert.Equal("[0]", PlayerPrefs.GetString("rewardedAchivements"));
 		Assert.Equal("Reward: 50 coins!", a.Achievments[0].rewardName);
