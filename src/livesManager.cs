@@ -259,7 +259,7 @@ public class livesManager
 		this._liveShiledUntil=futureTime;
 		PlayerPrefs.SetString("immuneUntill",futureTime.Ticks.ToString());
 		CurrentLives=MAXLIVES;
-		
+		this.ClearRegeneration();
 		informUI();
 	}
 	

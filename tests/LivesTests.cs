@@ -70,6 +70,7 @@ public class LivesTests : GameTest, iLivesManagerListener
 		lives.AddListener(this);
 		lives.MakeImmune(2 * 60);
 		Assert.Equal(new[] { 5, 5 }, told);
+		Assert.False(lives.IsRegenerating);
 		Assert.True(lives.isImmune);
 		Assert.Equal("119:59", lives.ImmuneMinutes());
 
