@@ -7,13 +7,13 @@ using Facebook.Unity;
 /// </summary>
 public class GameStart : MonoBehaviour
 {
-	static GameStart m_instance;
+	static bool started;
 
 	void Awake()
 	{
-		if (m_instance != null)
+		if (started)
 			return;
-		m_instance = this;
+		started = true;
 		UserManager.Instance.NSesions++;
 		AchievementsManager.Instance.CheckSessionAchievment();
 		FB.Init();

@@ -16,6 +16,27 @@ namespace UnityEngine
 		public string name;
 		internal bool destroyed;
 
+		/// <summary>A destroyed object compares equal to null, as in the engine.</summary>
+		public static bool operator ==(Object a, Object b)
+		{
+			return ReferenceEquals(a, b) || (a is null || a.destroyed) && (b is null || b.destroyed);
+		}
+
+		public static bool operator !=(Object a, Object b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object other)
+		{
+			return ReferenceEquals(this, other);
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
+		}
+
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return EngineLoop.Clone(original);

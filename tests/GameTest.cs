@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
 					f.SetValue(null, null);
 			}
 		}
+		typeof(GameStart).GetField("started", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	/// <summary>Makes the singleton T anew from what is kept, as the game's next run would.</summary>
