@@ -31,8 +31,12 @@ public class OffersTimer : MonoBehaviour
 		Invoke("EndDragonOffer", seconds);
 	}
 
+	/// <summary>
+	/// An offer started since this was set is not ended before its own end.
+	/// </summary>
 	void EndDragonOffer()
 	{
-		DragonDiscountManager.Instance.EndOffer();
+		if (DragonDiscountManager.Instance.ActiveOfferEnd <= System.DateTime.Now)
+			DragonDiscountManager.Instance.EndOffer();
 	}
 }

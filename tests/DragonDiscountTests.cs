@@ -56,7 +56,10 @@ public class DragonDiscountTests : GameTest, DragonDiscountManager.IDragonOffers
 		d = Fresh<DragonDiscountManager>();
 		EngineLoop.RunFor(59);
 		Assert.StartsWith("00:01:", d.TimeToExpire());
+		// a new offer outlasts the restored one's timer
+		d.StartOffer();
 		EngineLoop.RunFor(62);
-		Assert.False(d.ActiveOffer);
+		Assert.True(d.ActiveOffer);
+		Assert.Equal(2, ended);
 	}
 }
