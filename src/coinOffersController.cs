@@ -3,9 +3,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The coin offer popup: shows the offer's coins, price and the price it replaces; buys it, or
-/// closes.
+/// closes. While it is up it is the purchaser's delegate, and a paid purchase closes it.
 /// </summary>
-public class coinOffersController : MonoBehaviour
+public class coinOffersController : MonoBehaviour, IPurchaserListener
 {
 	public interface ICoinOffersPopupListener
 	{
@@ -18,6 +18,7 @@ public class coinOffersController : MonoBehaviour
 
 	CoinProduct product;
 	ICoinOffersPopupListener listener;
+	IPurchaserListener previousDelegate;
 
 	public CoinProduct Product
 	{
@@ -36,6 +37,8 @@ public class coinOffersController : MonoBehaviour
 		lbl_coins.text = product.NCoins.ToString();
 		lbl_price.text = product.PriceString;
 		lbl_originalPrice.text = product.OriginalPriceString;
+		previousDelegate = Purchaser.Instance().Delegate;
+		Purchaser.Instance().Delegate = this;
 	}
 
 	public void onBuy()
@@ -44,12 +47,27 @@ public class coinOffersController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The popup leaves the stack before the listener is told, so what the listener pushes stays.
+	/// The popup gives the purchaser's delegate back and leaves the stack before the listener is
+	/// told, so what the listener pushes stays.
 	/// </summary>
 	public void onClose()
 	{
+		Purchaser.Instance().Delegate = previousDelegate;
 		transform.parent.GetComponent<NavigationController>().Pop();
 		if (listener != null)
 			listener.onCoinOffersPopupClosed();
+	}
+
+	public void onPurchaseSucces(UnityEngine.Purchasing.Product p)
+	{
+		onClose();
+	}
+
+	public void onPurchaseFailed(UnityEngine.Purchasing.Product p)
+	{
+	}
+
+	public void onPurchaserInitialized()
+	{
 	}
 }

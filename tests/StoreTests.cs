@@ -183,13 +183,16 @@ public class StoreTests : GameTest, IPurchaserListener
 		MenuPopupsController chain = popup.transform.parent.GetComponent<MenuPopupsController>();
 		Assert.True(chain.isShowingPopup);
 
+		popup.onBuy();
+		EngineLoop.Frame();
+		Assert.Same(popup, Shown<coinOffersController>());
 		UnityPurchasing.PayNextPurchase(Purchaser.kProductCoins1a);
 		popup.onBuy();
 		EngineLoop.Frame();
 		Assert.Equal(500 + 200, CoinsManager.Instance.CurrentCoins);
-
-		popup.onClose();
+		// a paid offer closes its popup, which gives the purchaser's delegate back
 		Assert.Null(Shown<coinOffersController>());
+		Assert.Null(Purchaser.Instance().Delegate);
 		Assert.False(chain.isShowingPopup);
 		Assert.True(EngineLoop.RunUntil(() => chain.transform.childCount == 1 && chain.transform.GetChild(0).gameObject.name == "CampaignPopup", 5));
 	}
