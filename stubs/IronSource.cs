@@ -1,5 +1,6 @@
 // Stand-in for the IronSource ads SDK (an ad service, not the service): ads are ready unless the
-// host says not; a shown ad raises the SDK's events on a later frame, as the SDK does.
+// host says not; a shown ad raises the SDK's events on a later frame, as the SDK does, and one that
+// is not ready shows nothing.
 using System;
 using UnityEngine;
 
@@ -93,8 +94,11 @@ public class IronSource
 		return InterstitialReady;
 	}
 
+	/// <summary>An ad that is not ready is not shown, and raises no event.</summary>
 	public void showInterstitial()
 	{
+		if (!InterstitialReady)
+			return;
 		InterstitialsShown++;
 		EngineLoop.Later(IronSourceEvents.InterstitialClosed);
 	}
@@ -106,6 +110,8 @@ public class IronSource
 
 	public void showRewardedVideo(string placementName)
 	{
+		if (!RewardedVideoReady)
+			return;
 		EngineLoop.Later(() => IronSourceEvents.RewardedVideoShown(placementName));
 	}
 

@@ -69,6 +69,11 @@ public class AdsTests : GameTest, RewardedVideoManager.IRewardedVideoManagerList
 		Assert.Equal(new[] { 0.3f, 1f }, game.GetVolumes());
 		Assert.True(Music.isPlaying);
 		Assert.Equal(6, finished);
+		// an ad that is not ready is not watched, nor paid
+		IronSource.Agent.RewardedVideoReady = false;
+		ads.PlayRewardedAd("SpecialOffer");
+		EngineLoop.Frame();
+		Assert.Equal(new[] { 6, 70 }, new[] { finished, CoinsManager.Instance.CurrentCoins });
 	}
 
 	[Fact]
