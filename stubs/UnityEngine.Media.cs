@@ -76,7 +76,7 @@ namespace UnityEngine
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = true; }
+		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { oneShots.Add(clip); }
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,6 +38,8 @@ public class MenuTests : GameTest
 		Assert.True(AchievementsManager.Instance.Achievments[AchievementsManager.A_SESS_1].accomplished);
 		Assert.True(FB.IsInitialized && Purchaser.Instance().IsInitialized());
 		Assert.Equal("ios-app-key", IronSource.Agent.AppKey);
+		foreach (Type t in new[] { typeof(RewardedVideoManager), typeof(InterstitialsManager) })
+			Assert.NotNull(t.GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 		RewardedVideoManager.Instance.PlayRewardedAd("GetLife");
 		EngineLoop.Frame();
 		Assert.Equal(1, PlayerPrefs.GetInt("rewardedCntr"));
@@ -183,6 +186,10 @@ public class MenuTests : GameTest
 		music.PlayLevelOver();
 		Assert.Equal("levelFailedJingle", music.Music.clip.name);
 		Assert.True(music.Music.isPlaying);
+		// a track with no clip plays nothing
+		music.StopImmediatelly();
+		music.SetMusic("noSuchTrack");
+		Assert.False(music.Music.isPlaying);
 
 		SoundEffectsManager.Instance.PlayEffect(Resources.Load<AudioClip>("sounds/tap"));
 		Assert.Equal(0.3f, SoundEffectsManager.Instance.Volume);

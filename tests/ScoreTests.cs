@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -24,6 +25,7 @@ public class ScoreTests : GameTest
 		Assert.True(s.isLevelUnlocked(1));
 		Assert.False(s.isLevelUnlocked(2));
 		Assert.Equal(3, new JSONObject(PlayerPrefs.GetString("pendingLevels")).list.Count);
+		Assert.True(EngineLoop.RunUntil(() => server.Records("ot_user").Any(u => u["rt_main"]["levels"].ToString() == "[{\"levelid\":0,\"bestscore\":2500,\"stars\":2}]")));
 	}
 
 	[Fact]
