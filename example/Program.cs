@@ -59,7 +59,8 @@ public static class Program
 		return 0;
 	}
 
-	/// <summary>Runs a second of frames, with the server's answers coming in between.</summary>
+	/// <summary>Runs frames for a second of real time (many seconds of game time), with the server's
+	/// answers coming in between.</summary>
 	static void Settle()
 	{
 		DateTime end = DateTime.UtcNow.AddSeconds(1);
