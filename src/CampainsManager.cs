@@ -186,6 +186,8 @@ public class CampainsManager : IRestInterfaceListener, IImageDownloadedListener
 		}
 		InformLocalTaken();
 		InformRemoteTaken();
+		// Without its image, shouldShowCampaign stays false until another campaign is fetched.
+		campaignSprite = null;
 	}
 
 	void InformRemoteTaken()

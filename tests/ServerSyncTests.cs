@@ -106,6 +106,7 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		Assert.True(EngineLoop.RunUntil(() => told != ""));
 		Assert.True(c.shouldShowCampaign());
 		c.onCampaingTaken();
+		Assert.False(c.shouldShowCampaign());
 		Assert.Equal(150, CoinsManager.Instance.CurrentCoins);
 		Assert.True(EngineLoop.RunUntil(() => server.Records("ot_campainuser2").Count == 1));
 		JSONObject taken = server.Records("ot_campainuser2")[0];
@@ -114,15 +115,20 @@ public class ServerSyncTests : GameTest, CampainsManager.ICampainsManagerListene
 		c.Clear();
 		c.Fetch();
 		Assert.True(EngineLoop.RunUntil(() => PlayerPrefs.HasKey("lastcampainshown")));
-		c.Fetch();
-		Assert.True(EngineLoop.RunUntil(() => c.ActiveCampain != null));
-		Assert.False(c.shouldShowCampaign());
 		// the other game's campaign is not held back by this one's record
 		GameManager.GameID = 4;
 		try
 		{
 			c.Fetch();
 			Assert.True(EngineLoop.RunUntil(() => told == "campaign campaign "));
+			// a fetch that finds its campaign taken forgets the other one's image
+			GameManager.GameID = 3;
+			c.Fetch();
+			Assert.True(EngineLoop.RunUntil(() => c.ActiveCampain != null));
+			Assert.False(c.shouldShowCampaign());
+			GameManager.GameID = 4;
+			c.Fetch();
+			Assert.True(EngineLoop.RunUntil(() => told == "campaign campaign campaign "));
 			c.onCampaingTaken();
 			Assert.Equal(2, TockensManager.Instance.CurrentTockens);
 		}
