@@ -215,6 +215,7 @@ class ScoreManager
     public void Clear()
     {
         scores.Clear();
+        highestCompletedLevelIndex = -1;
         WriteLocalScore();
     }
 

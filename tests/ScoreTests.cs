@@ -51,5 +51,7 @@ public class ScoreTests : GameTest
 		Assert.Equal(new[] { 149, 5, 0, 2600 }, new[] { s.HighestCompletedLevelIndex, s.TotalStars(), s.ScoreForLevel(14), s.ScoreForLevel(0) });
 		Assert.Null(s.LevelScoreInfo(5));
 		Assert.True(s.isGameComplete());
+		s.Clear();
+		Assert.False(s.isWorldComplete(w0) || s.isGameComplete());
 	}
 }
