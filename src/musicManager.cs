@@ -30,6 +30,9 @@ public class MusicManager : MonoBehaviour {
 	{
 		if(currentmusic!=fnm)
 		{
+			// A track still fading in from an earlier call is dropped, and its fade with it.
+			if(tempSource!=null)
+				Destroy(tempSource);
 			tempSource=this.gameObject.AddComponent<AudioSource>();
 			// 0.5 is the default volume whenever "musicVol" has not been saved.
 			tempSource.volume=PlayerPrefs.GetFloat("musicVol",0.5f);
@@ -49,6 +52,8 @@ public class MusicManager : MonoBehaviour {
 			}
 			else
 			{
+				if(mainSource!=null)
+					Destroy(mainSource);
 				mainSource=tempSource;
 				mainSource.Play();
 				tempSource=null;
@@ -58,7 +63,7 @@ public class MusicManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Removes the faded-out source and promotes the new one. A second SetMusic before this runs
-	/// replaces tempSource.
+	/// drops tempSource, whose fade then never completes.
 	/// </summary>
 	public void OnCrossfaded()
 	{

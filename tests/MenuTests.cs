@@ -167,10 +167,15 @@ public class MenuTests : GameTest
 		Assert.True(theme.isPlaying && theme.loop);
 		Assert.EndsWith("Theme", theme.clip.name);
 
+		int sources = UnityEngine.Object.FindObjectsOfType<AudioSource>().Length;
 		music.SetMusic("tap");
 		Assert.Same(theme, music.Music);
+		// a second track within the cross-fade replaces the first
+		EngineLoop.RunFor(1);
+		music.SetMusic("coinsEarned");
 		EngineLoop.RunFor(3.1f);
-		Assert.NotSame(theme, music.Music);
+		Assert.Equal("coinsEarned", music.Music.clip.name);
+		Assert.Equal(sources, UnityEngine.Object.FindObjectsOfType<AudioSource>().Length);
 		Assert.Equal(0.8f, music.Volume, 2);
 		Assert.DoesNotContain(theme, UnityEngine.Object.FindObjectsOfType<AudioSource>());
 
@@ -190,6 +195,7 @@ public class MenuTests : GameTest
 		music.StopImmediatelly();
 		music.SetMusic("noSuchTrack");
 		Assert.False(music.Music.isPlaying);
+		Assert.Equal(sources, UnityEngine.Object.FindObjectsOfType<AudioSource>().Length);
 
 		SoundEffectsManager.Instance.PlayEffect(Resources.Load<AudioClip>("sounds/tap"));
 		Assert.Equal(0.3f, SoundEffectsManager.Instance.Volume);
