@@ -60,8 +60,7 @@ public class MenuPopupsController : MonoBehaviour, CampainsManager.ICampainsMana
 		if (OffersManager.Instance.ShouldStartOffer())
 		{
 			var oi = OffersManager.Instance.OfferIndex();
-			// An index of 0 or below means there is no product. In that case neither the offer
-			// popup nor onCoinOffersPopupClosed runs, so isShowingPopup stays true.
+			// An index of 0 or below means there is no product; the chain then moves straight on.
 			if (oi > 0)
 			{
 				// The offer index is 1-based; index 1 maps to Products[0].
@@ -74,6 +73,10 @@ public class MenuPopupsController : MonoBehaviour, CampainsManager.ICampainsMana
 				coinOfferC.Product = p;
 				coinOfferC.Listener = this;
                 navController.Push(coinPrefab);
+			}
+			else
+			{
+				onCoinOffersPopupClosed();
 			}
 		}
 		else
