@@ -165,9 +165,8 @@ public class RewardedVideoManager
                 break;
 
             case "Tokens":
-                AnalyticsEvent.ItemAcquired(AcquisitionType.Soft, "video", 1, "tokens");
-                FacebookAnalyticsManager.LogItemAquired("tickets", "video", 1);
-                // Analytics logs one token, but two are added to the balance.
+                AnalyticsEvent.ItemAcquired(AcquisitionType.Soft, "video", 2, "tokens");
+                FacebookAnalyticsManager.LogItemAquired("tickets", "video", 2);
                 TockensManager.Instance.AddTockens(2);
                 // Setting this date starts the 24-hour wait that CanGetRewardedToken checks.
                 TockensManager.Instance.LastRewardedTokensDate = DateTime.Now;
