@@ -23,12 +23,11 @@ public class DragonDiscountManager {
 	private DragonDiscountManager() {
 		listeners = new List<IDragonOffersListener> ();
 		activeOffer = PlayerPrefs.GetInt ("dragonOffer",0) == 1;
-		int dbinticks = PlayerPrefs.GetInt ("dragonOfferStartTicks",0);
-		// Minutes converted back to ticks: 1 minute = 60000 ms × 10000 ticks. Seconds are lost on
-		// reload.
-		activeOfferStart = new System.DateTime (dbinticks * (long) 10000 * (long)60000);
-		int enbinticks = PlayerPrefs.GetInt ("dragonOfferEndTicks",0);
-		activeOfferEnd = new System.DateTime (enbinticks * (long) 10000 * (long)60000);
+		int startMinutes = PlayerPrefs.GetInt ("dragonOfferStartTicks",0);
+		// Minutes converted back to ticks. Seconds are lost on reload.
+		activeOfferStart = new System.DateTime (startMinutes * TimeSpan.TicksPerMinute);
+		int endMinutes = PlayerPrefs.GetInt ("dragonOfferEndTicks",0);
+		activeOfferEnd = new System.DateTime (endMinutes * TimeSpan.TicksPerMinute);
 		if (activeOffer) {
 			TimeSpan d = activeOfferEnd.Subtract (DateTime.Now);
 			// A restored offer rearms the timer with the time left, which may be negative if it
@@ -79,8 +78,7 @@ public class DragonDiscountManager {
 			if (activeOfferEnd > now) {
 				TimeSpan ret = activeOfferEnd.Subtract (now);
 				int hours = (int)ret.TotalHours;
-				string result = TwoDigits(hours) + ":" + TwoDigits(ret.Minutes) + ":" + TwoDigits(ret.Seconds);
-				return result;
+				return TwoDigits(hours) + ":" + TwoDigits(ret.Minutes) + ":" + TwoDigits(ret.Seconds);
 			} else {
 				EndOffer ();
 				return string.Empty;
@@ -115,8 +113,8 @@ public class DragonDiscountManager {
 			activeOfferStart = value;
 			// Ticks to whole minutes, truncated; the int cast holds current dates, which are about
 			// 1e9 minutes.
-			var asTicks = activeOfferStart.Ticks / (long)10000 / (long)60000;
-			PlayerPrefs.SetInt ("dragonOfferStartTicks",(int)asTicks);
+			var asMinutes = activeOfferStart.Ticks / TimeSpan.TicksPerMinute;
+			PlayerPrefs.SetInt ("dragonOfferStartTicks",(int)asMinutes);
 		}
 	}
 
@@ -126,8 +124,8 @@ public class DragonDiscountManager {
 		}
 		set {
 			activeOfferEnd = value;
-			var asTicks = activeOfferEnd.Ticks / (long)10000 / (long)60000;
-			PlayerPrefs.SetInt ("dragonOfferEndTicks",(int)asTicks);
+			var asMinutes = activeOfferEnd.Ticks / TimeSpan.TicksPerMinute;
+			PlayerPrefs.SetInt ("dragonOfferEndTicks",(int)asMinutes);
 		}
 	}
 }

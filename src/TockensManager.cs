@@ -17,16 +17,16 @@ public class TockensManager
 	{
         delegates = new List<iTockensManagerListener>();
         int min = PlayerPrefs.GetInt("lastRewardedTokensDate", 0);
-        // The date is stored as whole minutes (600000000 ticks each) so it fits in an int. 0 means
-        // year 1, so tokens are available at once.
-        lastRewardedTokensDate = new DateTime((long)min * 600000000);
+        // The date is stored as whole minutes so it fits in an int. 0 means year 1, so tokens are
+        // available at once.
+        lastRewardedTokensDate = new DateTime(min * TimeSpan.TicksPerMinute);
     }
 
 
     public DateTime LastRewardedTokensDate { get {return lastRewardedTokensDate; }
         set
         { lastRewardedTokensDate = value;
-            long min = lastRewardedTokensDate.Ticks / 600000000;
+            long min = lastRewardedTokensDate.Ticks / TimeSpan.TicksPerMinute;
             PlayerPrefs.SetInt("lastRewardedTokensDate", (int) min);
         }
     } 
