@@ -518,8 +518,7 @@ public class AchievementsManager
         var a = achievments[aid];
         if (!a.accomplished)
         {
-            var l = a.tot;
-            if (v >= l)
+            if (v >= a.tot)
             {
                 AchievmentAccomplished(aid, informServer);
             }

@@ -94,8 +94,7 @@ public class CampainsManager : IRestInterfaceListener, IImageDownloadedListener
 		var js = new JSONObject(JSONObject.Type.OBJECT);
 		js.AddField("campainid", activeCampain["campainid"].i);
 		js.AddField("when", DateTime.Now.Ticks.ToString());
-		var jsOUt = js.ToString();
-		PlayerPrefs.SetString("lastcampainshown", jsOUt);
+		PlayerPrefs.SetString("lastcampainshown", js.ToString());
 	}
 
 	void ManageCampain()

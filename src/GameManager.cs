@@ -69,10 +69,10 @@ public class LevelInfo
 	/// </summary>
 	public void InitProbabilityManagers()
 	{
-		junkPManager=new ProbabilityManager(movements,(float)junkProbability,maxJunk);
-		timerPManager=new ProbabilityManager(movements,(float)timerProbability,maxTimers);
-		broomPManager=new ProbabilityManager(movements,(float)broomProbability,maxBrooms);
-		colorizerPManager=new ProbabilityManager(movements,(float)colorizerProbability,maxColorizers);
+		junkPManager=new ProbabilityManager(movements,junkProbability,maxJunk);
+		timerPManager=new ProbabilityManager(movements,timerProbability,maxTimers);
+		broomPManager=new ProbabilityManager(movements,broomProbability,maxBrooms);
+		colorizerPManager=new ProbabilityManager(movements,colorizerProbability,maxColorizers);
 	}
 	
 	public List<List<string>> Spinners
@@ -127,7 +127,6 @@ public class GameManager{
 		set
 		{
 			currentLevelIndex=value;
-			int i=WorldsManager.Instance.worldIndexFromLevel(currentLevelIndex);
 			this.ReadLevel();
 		}
 	}

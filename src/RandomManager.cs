@@ -99,15 +99,12 @@ public class RandomManager
 		}
 		result.AddField ("ints", intsj);
 
-		{
-			JSONObject floatsj = new JSONObject (JSONObject.Type.ARRAY);
-			foreach (float f in randomFloats) {
-				float nf = (float)f;
-				floatsj.Add (nf);
-			}
-			result.AddField ("floats", floatsj);
-
-			return result;
+		JSONObject floatsj = new JSONObject (JSONObject.Type.ARRAY);
+		foreach (float f in randomFloats) {
+			floatsj.Add (f);
 		}
+		result.AddField ("floats", floatsj);
+
+		return result;
 	}
 }

@@ -252,12 +252,10 @@ public class RewardedVideoManager
         {
             DateTime lastRewardedDate = new DateTime(Convert.ToInt64(PlayerPrefs.GetString("RewardedDate", "0")));
             DateTime nowDate = DateTime.Now;
-            double timeFromLastReward;
-            timeFromLastReward = nowDate.Subtract(lastRewardedDate).TotalMinutes;
+            double timeFromLastReward = nowDate.Subtract(lastRewardedDate).TotalMinutes;
 
         DateTime lastFCrewardedDate  = new DateTime(Convert.ToInt64(PlayerPrefs.GetString("FCRewardedDate", "0")));
-            double timeFromLastFCReward;
-            timeFromLastFCReward = nowDate.Subtract(lastFCrewardedDate).TotalMinutes;
+            double timeFromLastFCReward = nowDate.Subtract(lastFCrewardedDate).TotalMinutes;
         // Resets the free-coins counter on a new day, just as IsAvailable resets the shared one.
         if (!nowDate.Date.Equals(lastFCrewardedDate.Date))
         {

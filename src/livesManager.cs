@@ -155,9 +155,9 @@ public class livesManager
 		aProp.LargeIcon="notifyim.png";
 		CrossPlatformNotification notification=new CrossPlatformNotification();
 		notification.AlertBody="Your 5 lives are refilled! Come and rescue more Color Buddies!";
-		// Fires after five full intervals (minutes converted to seconds), which is the time to
+		// Fires after MAXLIVES full intervals (minutes converted to seconds), the time to
 		// refill from zero.
-		notification.FireDate=DateTime.Now.AddSeconds(_regenerationInterval*60*5);
+		notification.FireDate=DateTime.Now.AddSeconds(_regenerationInterval*60*MAXLIVES);
 		notification.RepeatInterval=eNotificationRepeatInterval.NONE;
 		notification.SoundName="notifysnd.ogg";
 		notification.AndroidProperties=aProp;
@@ -209,8 +209,7 @@ public class livesManager
 		TimeSpan ts=regenerationTarget.Subtract(DateTime.Now);
 		if(ts.TotalMilliseconds>0)
 		{
-			string result=twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
-			return result;
+			return twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
 		}
 		return string.Empty;
 	}
@@ -244,8 +243,7 @@ public class livesManager
 		TimeSpan ts=_liveShiledUntil.Subtract(DateTime.Now);
 		if(ts.TotalMilliseconds>0)
 		{
-			string result=twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
-			return result;
+			return twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
 		}
 		return string.Empty;
 	}
