@@ -261,8 +261,8 @@ public class AchievementsManager
     public void UpdateFromServerState(JSONObject state)
     {
         if (state.HasField("accomplishedAchievements")) {
-            var anchi = state["accomplishedAchievements"];
-            PlayerPrefs.SetString("accomplishedAchivements", anchi.ToString());
+            var serverList = state["accomplishedAchievements"];
+            PlayerPrefs.SetString("accomplishedAchivements", serverList.ToString());
 
             // Reads the list back from the saved string so the in-memory list matches what was
             // saved.
@@ -271,8 +271,8 @@ public class AchievementsManager
 
         if (state.HasField("rewardedAchievements"))
         {
-            var anchi = state["rewardedAchievements"];
-            PlayerPrefs.SetString("rewardedAchivements", anchi.ToString());
+            var serverList = state["rewardedAchievements"];
+            PlayerPrefs.SetString("rewardedAchivements", serverList.ToString());
 
             rewardedAchivements = StateFromPreferences("rewardedAchivements");
         }

@@ -77,11 +77,11 @@ public class CampainsManager : IRestInterfaceListener, IImageDownloadedListener
 					InformLocalTaken();		// already taken
 				} else 
 				{
-					var si = activeCampain["campaindata"].str;
+					var campaignData = activeCampain["campaindata"].str;
 					// The data is stored as a string with escaped JSON, so backslashes are removed
 					// before parsing.
-					si = si.Replace("\\", string.Empty);
-					activeCampainInfo = new JSONObject(si);
+					campaignData = campaignData.Replace("\\", string.Empty);
+					activeCampainInfo = new JSONObject(campaignData);
 					var imageUrl = activeCampainInfo["imageUrl"].str;
 					RestInterface.Instance.DownloadTempImage(imageUrl, this);
 				}

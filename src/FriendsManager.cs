@@ -249,9 +249,9 @@ public class Friend {
 		id = Facebook.Unity.Utilities.ToStringNullOk(d["id"]);
 		name = Facebook.Unity.Utilities.ToStringNullOk(d["name"]);
 		firstname = Facebook.Unity.Utilities.ToStringNullOk(d["first_name"]);
-		Dictionary<string,object> j = (Dictionary<string,object>) d ["picture"];
-		Dictionary<string,object> a = (Dictionary<string,object>)j ["data"];
-		picture = Facebook.Unity.Utilities.ToStringNullOk(a ["url"]);
+		Dictionary<string,object> pictureInfo = (Dictionary<string,object>) d ["picture"];
+		Dictionary<string,object> pictureData = (Dictionary<string,object>)pictureInfo ["data"];
+		picture = Facebook.Unity.Utilities.ToStringNullOk(pictureData ["url"]);
 		scores = new Dictionary<int, FriendScore> ();
 		maxlevel = -1;
 	}
@@ -319,9 +319,9 @@ public class Friend {
 	/// Replaces the score set, with a later entry for the same level winning. maxlevel is not
 	/// reset, so it never drops.
 	/// </summary>
-	public void UpdateScores (JSONObject jSONObject) {
+	public void UpdateScores (JSONObject scoresJson) {
 		scores.Clear ();
-		List<JSONObject> jsons = jSONObject.list;
+		List<JSONObject> jsons = scoresJson.list;
 		foreach (JSONObject j in jsons) {
 			FriendScore fs = new FriendScore (j);
 			if (scores.ContainsKey(fs.level)) {
@@ -344,10 +344,10 @@ public class FriendScore {
 	public FriendScore() {
 		
 	}
-	public FriendScore(JSONObject jSONObject) {
-		level = (int) jSONObject ["levelid"].i;
-		score = (int) jSONObject ["bestscore"].i;
-		stars = (int) jSONObject ["stars"].i;
+	public FriendScore(JSONObject json) {
+		level = (int) json ["levelid"].i;
+		score = (int) json ["bestscore"].i;
+		stars = (int) json ["stars"].i;
 	}
 	public JSONObject toJSON() {
 		JSONObject j = new JSONObject (JSONObject.Type.OBJECT);

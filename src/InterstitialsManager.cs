@@ -83,13 +83,13 @@ public class InterstitialsManager
 	
 	/// <summary>
 	/// Shows an ad only when ads are not removed, one is loaded, and the level count, highest
-	/// completed level and minutes all reach their remote thresholds. ukImp is read but not part of
-	/// the condition.
+	/// completed level and minutes all reach their remote thresholds. hasMadePurchases is read but
+	/// not part of the condition.
 	/// </summary>
 	public bool TryToShowInterstitial (mapSceneController c)
 	{
-		bool ukImp=UserManager.Instance.HasMadePurchases;
-		bool ukRemovedAds=UserManager.Instance.Hasadsremoved;
+		bool hasMadePurchases=UserManager.Instance.HasMadePurchases;
+		bool hasRemovedAds=UserManager.Instance.Hasadsremoved;
 		
 		bool isAvailable=IronSource.Agent.isInterstitialReady();
 		int minLevels=RemoteSettingsManager.Instance.GetInt("InterstitialsMinimumLevelsCount");
@@ -99,7 +99,7 @@ public class InterstitialsManager
 		int highestCompletedLevelIndex=ScoreManager.Instance.HighestCompletedLevelIndex;
 		
 		
-		if(ukRemovedAds==false && isAvailable && this.LevelsFromLastInterstitial>=minLevels && highestCompletedLevelIndex >= minLevelIndex && this.MinutesFromLastInterstitial>=minMinutes)
+		if(hasRemovedAds==false && isAvailable && this.LevelsFromLastInterstitial>=minLevels && highestCompletedLevelIndex >= minLevelIndex && this.MinutesFromLastInterstitial>=minMinutes)
 		{
 
 			// Music is stopped before the ad plays.

@@ -41,9 +41,9 @@ public class MenuPopupsController : MonoBehaviour, CampainsManager.ICampainsMana
 
 		if (!UserManager.Instance.HasReceivedSonyGift && isSony) {
 			var navController = GetComponent<NavigationController>();
-			var d = Instantiate(sonyPopup);
-			d.GetComponent<sonypopcontroller>().Listener = this;
-			navController.Push(d);
+			var popup = Instantiate(sonyPopup);
+			popup.GetComponent<sonypopcontroller>().Listener = this;
+			navController.Push(popup);
 		} else {
 			// If the gift is not shown, the chain moves straight on to the next step.
 			onSonyClosed();
@@ -59,20 +59,20 @@ public class MenuPopupsController : MonoBehaviour, CampainsManager.ICampainsMana
 
 		if (OffersManager.Instance.ShouldStartOffer())
 		{
-			var oi = OffersManager.Instance.OfferIndex();
+			var offerIndex = OffersManager.Instance.OfferIndex();
 			// An index of 0 or below means there is no product; the chain then moves straight on.
-			if (oi > 0)
+			if (offerIndex > 0)
 			{
 				// The offer index is 1-based; index 1 maps to Products[0].
-				var p = ProductsManager.Instance.Products[oi - 1];
+				var p = ProductsManager.Instance.Products[offerIndex - 1];
 
                 // show offers popup
                 var navController = GetComponent<NavigationController>();
-				var coinPrefab = Instantiate(coinsOfferPopup);
-				var coinOfferC = coinPrefab.GetComponent<coinOffersController>();
-				coinOfferC.Product = p;
-				coinOfferC.Listener = this;
-                navController.Push(coinPrefab);
+				var coinPopup = Instantiate(coinsOfferPopup);
+				var coinOfferController = coinPopup.GetComponent<coinOffersController>();
+				coinOfferController.Product = p;
+				coinOfferController.Listener = this;
+                navController.Push(coinPopup);
 			}
 			else
 			{
@@ -122,8 +122,8 @@ public class MenuPopupsController : MonoBehaviour, CampainsManager.ICampainsMana
 	public void ShowSpecialPopup()
 	{
 		var navController = GetComponent<NavigationController>();
-		var d = Instantiate(specialOffersPopup);
-		navController.Push(d);
+		var popup = Instantiate(specialOffersPopup);
+		navController.Push(popup);
 	}
 	#endregion
 }

@@ -30,8 +30,8 @@ public class RatingManager {
 			// The interval defaults to 5: the prompt shows once the counter reaches 5 events,
 			// unless declined for good.
 			int ratingInterval = PlayerPrefs.GetInt ("RatingInterval",5);
-			int raitngCounter = PlayerPrefs.GetInt ("ratingCounter");
-			if (raitngCounter>=ratingInterval){
+			int ratingCounter = PlayerPrefs.GetInt ("ratingCounter");
+			if (ratingCounter>=ratingInterval){
 				return true;
 			}
 			return false;

@@ -31,7 +31,7 @@ public class RewardedVideoManager
         IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += RewardedVideoAvailabilityChangedEvent;
         IronSourceEvents.onRewardedVideoAdRewardedEvent += RewardedVideoAdRewardedEvent;
         IronSourceEvents.onRewardedVideoAdStartedEvent += RewardedVideoAdStarted;
-        IronSourceEvents.onRewardedVideoAdEndedEvent += RwardedVideoAdEnded;
+        IronSourceEvents.onRewardedVideoAdEndedEvent += RewardedVideoAdEnded;
         IronSourceEvents.onRewardedVideoAdClosedEvent += RewardedVideoAdClosed;
 
         Debug.Log("Rewarded Video Manager Is On");
@@ -118,7 +118,7 @@ public class RewardedVideoManager
         Debug.Log("Add Started");
     }
 
-    private void RwardedVideoAdEnded()
+    private void RewardedVideoAdEnded()
     {
         Debug.Log("Add Ended");
     }

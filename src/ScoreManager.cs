@@ -200,12 +200,12 @@ class ScoreManager
             LevelRecord rec = new LevelRecord();
             lev.GetField(ref rec.mybest, "bestscore");
             lev.GetField(ref rec.mystars, "stars");
-            int Level = 0;
-            lev.GetField(ref Level, "levelid");
+            int level = 0;
+            lev.GetField(ref level, "levelid");
 
             if (rec.mystars > 0)
             {
-                scores.Add(Level, rec);
+                scores.Add(level, rec);
             }
         }
         WriteLocalScore();

@@ -18,7 +18,7 @@ public class livesManager
 	DateTime _regenerationStartTime;
 	bool _isRegenerating;
 	
-	DateTime _liveShiledUntil;
+	DateTime _liveShieldUntil;
 	
 	public const int MAXLIVES=5;
 	
@@ -27,29 +27,29 @@ public class livesManager
 	
 	private livesManager ()
 	{
-		int wi=WorldsManager.Instance.currentWorldIndex;
+		int worldIndex=WorldsManager.Instance.currentWorldIndex;
 		int[] regtimesArray=RemoteSettingsManager.Instance.LifeRegenerationIntervals;
 		// Worlds past the end of the remote interval list use the last entry.
-		if(wi>= regtimesArray.Length)
-			wi=regtimesArray.Length-1;
-		this._regenerationInterval=regtimesArray[wi];
+		if(worldIndex>= regtimesArray.Length)
+			worldIndex=regtimesArray.Length-1;
+		this._regenerationInterval=regtimesArray[worldIndex];
 		delegates=new List<iLivesManagerListener>();
 		_currentLives=PlayerPrefs.GetInt("currentLives",MAXLIVES);
 		
 		long immUntill=Convert.ToInt64(PlayerPrefs.GetString("immuneUntill","0"));
 		if(immUntill>0)
 		{
-			this._liveShiledUntil=new DateTime(immUntill);
+			this._liveShieldUntil=new DateTime(immUntill);
 			// A shield that has already expired is cleared on load.
-			if(DateTime.Now>this._liveShiledUntil)
+			if(DateTime.Now>this._liveShieldUntil)
 			{
-				this._liveShiledUntil=DateTime.MinValue;
+				this._liveShieldUntil=DateTime.MinValue;
 				PlayerPrefs.SetString("immuneUntill","0");
 			}
 		}
 		else
 		{
-			this._liveShiledUntil=DateTime.MinValue;
+			this._liveShieldUntil=DateTime.MinValue;
 		}
 		
 		long regenerationStart=Convert.ToInt64(PlayerPrefs.GetString("regenerationStartTime","0"));
@@ -228,11 +228,11 @@ public class livesManager
 	public bool isImmune
 	{
 		get {
-			if(_liveShiledUntil==DateTime.MinValue)
+			if(_liveShieldUntil==DateTime.MinValue)
 				return false;
-			if(DateTime.Now<_liveShiledUntil) 
+			if(DateTime.Now<_liveShieldUntil) 
 				return true;
-			_liveShiledUntil=DateTime.MinValue;
+			_liveShieldUntil=DateTime.MinValue;
 			PlayerPrefs.SetString("immuneUntill","0");
 			return false;
 		}
@@ -240,7 +240,7 @@ public class livesManager
 	
 	public string ImmuneMinutes()
 	{
-		TimeSpan ts=_liveShiledUntil.Subtract(DateTime.Now);
+		TimeSpan ts=_liveShieldUntil.Subtract(DateTime.Now);
 		if(ts.TotalMilliseconds>0)
 		{
 			return twoDigits((int)ts.TotalMinutes)+":"+twoDigits(ts.Seconds);
@@ -254,7 +254,7 @@ public class livesManager
 	public void MakeImmune(int minutes)
 	{
 		DateTime futureTime=DateTime.Now.AddMinutes(minutes);
-		this._liveShiledUntil=futureTime;
+		this._liveShieldUntil=futureTime;
 		PlayerPrefs.SetString("immuneUntill",futureTime.Ticks.ToString());
 		CurrentLives=MAXLIVES;
 		this.ClearRegeneration();

@@ -111,8 +111,8 @@ public class LocalizationManager : MonoBehaviour {
 	public int GetSelectedLanguageIndex()
 	{
 		
-		string pose=PlayerPrefs.GetString("language",string.Empty) ;
-		if(pose=="english")
+		string language=PlayerPrefs.GetString("language",string.Empty) ;
+		if(language=="english")
 		{
 			return 1;
 		}
