@@ -98,7 +98,7 @@ public class AdsTests : GameTest, RewardedVideoManager.IRewardedVideoManagerList
 		Assert.True(ads.IsFCAvailable);
 		Assert.Equal(0, PlayerPrefs.GetInt("rewardedCntr") + PlayerPrefs.GetInt("FCrewardedCntr"));
 
-		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-23).Ticks / 600000000));
+		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-23).Ticks / TimeSpan.TicksPerMinute));
 		Assert.False(TockensManager.Instance.CanGetRewardedToken());
 		TockensManager.Instance.LastRewardedTokensDate = DateTime.Now.AddHours(-25);
 		Assert.True(TockensManager.Instance.CanGetRewardedToken());

@@ -42,7 +42,7 @@ public class DragonDiscountTests : GameTest, DragonDiscountManager.IDragonOffers
 		Assert.Equal(string.Empty, d.TimeToExpire());
 		Assert.Equal(1, ended);
 
-		int now = (int)(DateTime.Now.Ticks / 600000000);
+		int now = (int)(DateTime.Now.Ticks / TimeSpan.TicksPerMinute);
 		PlayerPrefs.SetInt("dragonOffer", 1);
 		d = Fresh<DragonDiscountManager>();
 		d.AddListener(this);

@@ -70,7 +70,7 @@ public class WalletTests : GameTest, iCoinsManagerListener, iTockensManagerListe
 		Assert.True(TockensManager.Instance.CanGetRewardedToken());
 		TockensManager.Instance.LastRewardedTokensDate = DateTime.Now.AddHours(-23);
 		Assert.False(Fresh<TockensManager>().CanGetRewardedToken());
-		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-25).Ticks / 600000000));
+		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-25).Ticks / TimeSpan.TicksPerMinute));
 		Assert.True(Fresh<TockensManager>().CanGetRewardedToken());
 		IronSource.Agent.RewardedVideoReady = false;
 		Assert.False(TockensManager.Instance.CanGetRewardedToken());
