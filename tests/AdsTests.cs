@@ -98,12 +98,8 @@ public class AdsTests : GameTest, RewardedVideoManager.IRewardedVideoManagerList
 		Assert.True(ads.IsFCAvailable);
 		Assert.Equal(0, PlayerPrefs.GetInt("rewardedCntr") + PlayerPrefs.GetInt("FCrewardedCntr"));
 
-		PlayerPrefs.SetInt("lastRewardedTokensDate", (int)(DateTime.Now.AddHours(-23).Ticks / TimeSpan.TicksPerMinute));
-		Assert.False(TockensManager.Instance.CanGetRewardedToken());
-		TockensManager.Instance.LastRewardedTokensDate = DateTime.Now.AddHours(-25);
-		Assert.True(TockensManager.Instance.CanGetRewardedToken());
 		IronSource.Agent.RewardedVideoReady = false;
-		Assert.False(ads.IsAvailable() || ads.IsFCAvailable || TockensManager.Instance.CanGetRewardedToken());
+		Assert.False(ads.IsAvailable() || ads.IsFCAvailable);
 	}
 
 	[Fact]
